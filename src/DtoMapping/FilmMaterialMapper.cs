@@ -19,7 +19,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
             {
                 yield return new MaterialDto(thermalInterface.ToFluentMaterialName())
                 {
-                    State = MaterialState.solid,
+                    State = MaterialState.Solid,
                     Density = new List<double> { 2719 },
                     SpecificHeatCp = new List<double> { 871 },
                     ThermalConductivity = new List<double> { thermalInterface.GetThermalConductivity() }

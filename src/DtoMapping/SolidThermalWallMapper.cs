@@ -3,7 +3,6 @@ using Melmedex.Artemis.Simulation.Contracts.Data.Objects;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.Thermal;
 using Melmedex.Study.Fluent.Service.Datamodel;
-using Melmedex.Artemis.Proxy.Fluent.Contracts;
 using Melmedex.Artemis.Proxy.Fluent.Utils;
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Thermal.TransferMethods;

@@ -1,10 +1,6 @@
 using Melmedex.Artemis.Data.Contracts.Views;
-using Melmedex.Artemis.Module.Contracts.Controls;
-using Melmedex.Artemis.Proxy.Fluent.Contracts;
-using Melmedex.Artemis.Proxy.Fluent.Services.Cromwell;
 using Melmedex.Artemis.Proxy.Fluent.Utils;
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
-using Melmedex.Artemis.Rules.Contracts.Solve;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
 using Melmedex.Artemis.Simulation.Contracts.Data.Settings.Fluid;
 using Melmedex.Study.Fluent.Service.Datamodel;

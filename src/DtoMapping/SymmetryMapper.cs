@@ -1,6 +1,5 @@
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
 using Melmedex.Study.Fluent.Service.Datamodel;
-using Melmedex.Artemis.Proxy.Fluent.Contracts;
 using Melmedex.Artemis.Proxy.Fluent.Utils;
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 

@@ -7,7 +7,6 @@ using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.Thermal;
 using Melmedex.Study.Fluent.Service.Datamodel;
-using Melmedex.Artemis.Proxy.Fluent.Service;
 using Conical = Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.PorositySource.PorousFrameDefinition.Conical;
 using Directional = Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.PorositySource.PorousFrameDefinition.Directional;
 using IsotropicLoss = Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.PorositySource.PorositySpecifiction.IsotropicLoss;
@@ -60,7 +59,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
                 // set material
                 if( zone.ObjectDto is MaterialAssignment ma && solidMaterialDefinitions.ContainsKey( ma ) )
                 {
-                    fluent3DZone.SolidMaterialName = ZoneUtils.ToFluentName( ma.Material );
+                    fluent3DZone.SolidMaterialName = ma.ToFluentName( );
                 }
                 else
                 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Melmedex.Artemis.Geometry.Data.Contracts.Components;
 using Melmedex.Artemis.Proxy.Fluent.Utils;
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics;
@@ -9,7 +8,6 @@ using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryC
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Thermal.TransferMethods;
 using Melmedex.Artemis.Contracts.Data.Locations;
 using Melmedex.Study.Fluent.Service.Datamodel;
-using Melmedex.Artemis.Proxy.Fluent.Service;
 
 namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
 {

@@ -1,12 +1,10 @@
 using System;
-using Melmedex.Artemis.Geometry.Data.Contracts.Components;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
 using Melmedex.Artemis.Proxy.Fluent.Utils;
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.Thermal;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Thermal.TransferMethods;
-using Melmedex.Artemis.Proxy.Fluent.Service;
 
 namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
 {

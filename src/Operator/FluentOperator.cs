@@ -180,7 +180,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Operator
         {
             const MeshQuality needsImprovement = MeshQuality.MeshNeedsImprovement;
 
-            if (!context.UseFluentMeshing() && context.ImproveMesh() && _solveApi.MeshQualityStatus() != needsImprovement)
+            if (!context.UseFluentMeshing() && context.ImproveMesh() && _solveApi.MeshQualityStatus() == needsImprovement)
             {
                 ExportCaseAndReread();
                 _solveApi.ImproveMeshQuality();

@@ -48,7 +48,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Rules
                     case MaterialState.Liquid:
                         materialProperties = material.LiquidProperties.ToList();
                         break;
-                    case MaterialState.Gas:
+                    case MaterialState.Gaseous:
                         materialProperties = material.GasProperties.ToList();
                         break;
                     default:

@@ -38,8 +38,8 @@ namespace Melmedex.Artemis.Proxy.Fluent.Rules
 
             // With no fluid regions, All returns true, so this check passes and only the gas check
             // below can fail.
-            var allFluidRegionAreEnergyActive = fluidPhysicsRegions.All(pr => pr.PhysicsType.HasFlag(FluidPhysicsTypes.Energy));
-            var atLeastOneGasAssignment = materialAssignments.Any(ma => ma.State == MaterialState.Gas);
+            var allFluidRegionAreEnergyActive = fluidPhysicsRegions.All(pr => pr.PhysicsType.HasFlag(FluidPhysicsTypes.Thermal));
+            var atLeastOneGasAssignment = materialAssignments.Any(ma => ma.State == MaterialState.Gaseous);
 
             // The energy check runs first, so when both fail only the regions are reported, not
             // the material assignments.

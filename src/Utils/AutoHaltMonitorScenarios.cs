@@ -2,15 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
-using Melmedex.Artemis.Proxy.Fluent.Utils.Helpers;
 using Melmedex.Artemis.Rules.Contracts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
-using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.DomainMaterials;
-using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.Common;
-using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.Common.Multiphase;
-using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.Common.TurbulenceModels;
-using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.Common.WallModels;
 
 namespace Melmedex.Artemis.Proxy.Fluent.Utils
 {

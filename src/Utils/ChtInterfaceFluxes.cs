@@ -43,11 +43,11 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
           Value = convergenceCriteria
         } as Expression
       };
-      retItem.MonitorVariable = BoundaryMonitor.MonitoredVariableType.ConvectiveHeatFlux;
+      retItem.MonitorVariable = BoundaryMonitor.MonitoredVariableType.HeatFlux;
       retItem.SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary();
-      // Every interface monitor gets the same name, "AutoConvectiveHeatFlux", so names do not tell
+      // Every interface monitor gets the same name, "AutoHeatFlux", so names do not tell
       // interfaces apart.
-      retItem.Name = "Auto" + BoundaryMonitor.MonitoredVariableType.ConvectiveHeatFlux.ToString();
+      retItem.Name = "Auto" + BoundaryMonitor.MonitoredVariableType.HeatFlux.ToString();
       return retItem;
     }
   }

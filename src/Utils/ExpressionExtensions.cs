@@ -69,15 +69,16 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                     exponent -= 3.0 * lengthExponent.Power;
                 }
 
+                var value = valueAndUnit.Value;
                 var angleUnit = siCompoundUnit.Units.SingleOrDefault(siUnit => siUnit.Type == SIUnitType.Angle);
                 if (angleUnit != null)
                 {
-                    // This writes the scaled value back onto the caller's object, so calling ToSI
-                    // twice on the same instance scales the angle twice.
-                    valueAndUnit.Value *= Math.Pow(DegreeToRadians, angleUnit.Power);
+                    // The caller's object is left as it is, so converting it again gives the same
+                    // value.
+                    value *= Math.Pow(DegreeToRadians, angleUnit.Power);
                 }
 
-                return valueAndUnit.Value * Math.Pow(10.0, exponent);
+                return value * Math.Pow(10.0, exponent);
             }
 
             throw new NotImplementedException();

@@ -95,8 +95,13 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                     {
                         overwrittenLine = "(material . " + currentModelData.WallMaterial + ")";
                     }
-                    // if another zone with the same signature is found, then the current state should be deactivated
-                    else if (!isInterfaceZour && IsZoneId(schemeLine))
+                    // A wall header of another interface switches to that interface's data; any other
+                    // zone header ends the overwriting.
+                    else if (isInterfaceZour)
+                    {
+                        currentModelData = interfaceNameToModelData[GetBaseName(schemeLine)];
+                    }
+                    else if (IsZoneId(schemeLine))
                     {
                         shouldOverwrite = false;
                     }

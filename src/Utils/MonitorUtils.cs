@@ -10,7 +10,6 @@ using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Coupling;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
-using Melmedex.JIDL.Scheme.Types;
 using Melmedex.Study.Fluent.Service.Datamodel;
 using Melmedex.Study.Fluent.Service.Datamodel.Detail;
 
@@ -68,7 +67,7 @@ public static class MonitorUtils
         return MakeMonitorConvergenceCommand(boundaryMonitors, consistentNameMap);
     }
 
-    public static IEnumerable<BoundaryMonitor> CreateAutoMonitors(SolveContext context)
+    public static IEnumerable<BoundaryMonitor> CreateAutoMonitors(this SolveContext context)
     {
         var haltScenarios = new AutoHaltMonitorScenarios();
         return haltScenarios.AdditionalBoundaryMonitors(context);

@@ -72,7 +72,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
       retItem.MonitorVariable = variable;
       retItem.SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary();
       // The name holds only the variable, so monitors for different flows with the same variable
-      // share a name, e.g. two mass-flow outlets both give "AutoMassFlow".
+      // share a name, e.g. two mass-flow outlets both give "AutoMassFlowRate".
       retItem.Name = "Auto" + variable.ToString();
       return retItem;
     }
@@ -99,15 +99,15 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
       switch (outletSpec.FlowSpecification)
       {
         case Flow.FlowSpecificationType.MassFlow _:
-          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.MassFlow, convergenceCriteria));
+          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.MassFlowRate, convergenceCriteria));
           retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.Pressure, convergenceCriteria));
           break;
         case Flow.FlowSpecificationType.NormalSpeed _:
-          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.MassFlow, convergenceCriteria));
-          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.NormalSpeed, convergenceCriteria));
+          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.MassFlowRate, convergenceCriteria));
+          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.VelocityMagnitude, convergenceCriteria));
           break;
         case Flow.FlowSpecificationType.Pressure _:
-          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.NormalSpeed, convergenceCriteria));
+          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.VelocityMagnitude, convergenceCriteria));
           retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.Pressure, convergenceCriteria));
           break;
       }
@@ -130,10 +130,10 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
           break;
         case Flow.FlowSpecificationType.NormalSpeed _:
           retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.TotalPressure, convergenceCriteria));
-          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.NormalSpeed, convergenceCriteria));
+          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.VelocityMagnitude, convergenceCriteria));
           break;
         case Flow.FlowSpecificationType.Pressure _:
-          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.NormalSpeed, convergenceCriteria));
+          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.VelocityMagnitude, convergenceCriteria));
           retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.Pressure, convergenceCriteria));
           break;
       }

@@ -6,7 +6,6 @@ using System.Linq;
 using Melmedex.Artemis.Contracts.Data.Locations;
 using Melmedex.Artemis.Contracts.Data.Objects;
 using Melmedex.Artemis.Data.Contracts.Views;
-using Melmedex.Artemis.Geometry.Data.Contracts.Components;
 using Melmedex.Artemis.Geometry.Data.Contracts.Views;
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Core.Position.Points;
@@ -23,6 +22,7 @@ using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryC
 using Melmedex.Artemis.Simulation.Contracts.Data.Settings.Fluid;
 using Melmedex.JIDL.Grpc;
 using Melmedex.Study.Fluent.Service.Datamodel;
+using MaterialState = Melmedex.Artemis.Simulation.Contracts.Data.Enums.MaterialState;
 
 namespace Melmedex.Artemis.Proxy.Fluent.Utils
 {
@@ -216,9 +216,9 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                 case TurbulenceSettings.Model.OnePointSparlatAllmarasTurbulence:
                     return TurbulenceSpecification.SpalartAllmaras;
                 case TurbulenceSettings.Model.KEpsilonTurbulence:
-                    return TurbulenceSpecification.KEpsilon;
+                    return TurbulenceSpecification.KEpsilonStandard;
                 case TurbulenceSettings.Model.KOmegaTurbulence:
-                    return TurbulenceSpecification.KOmega;
+                    return TurbulenceSpecification.KOmegaStandard;
                 case TurbulenceSettings.Model.ReynoldsStressTurbulence:
                     return TurbulenceSpecification.Rsm;
                 case TurbulenceSettings.Model.LargeEddySimulation:
@@ -263,7 +263,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
             // returns true as soon as one of them is a gas; with no regions it returns false.
             return context.Simulation.PhysicsRegions.SelectMany(
                 r => r.Value.PhysicsConditions.Select(
-                    o => o.Value.BaseDefinition)).OfType<MaterialAssignment>().Any(m => m.State == MaterialState.Gas);
+                    o => o.Value.BaseDefinition)).OfType<MaterialAssignment>().Any(m => m.State == MaterialState.Gaseous);
         }
 
         /// <summary>

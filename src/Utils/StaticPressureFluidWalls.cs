@@ -47,9 +47,9 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                 PhysicsRegion = w.PhysicsRegion,
                 FluidCondition = w.ObjectId,
                 MonitorOperation = new BoundaryMonitor.MonitorType.Halt { ConvergenceTarget = new ValueAndUnit { Value = convergenceCriteria } },
-                MonitorVariable = BoundaryMonitor.MonitoredVariableType.StaticPressure,
+                MonitorVariable = BoundaryMonitor.MonitoredVariableType.Pressure,
                 SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary(),
-                Name = "Auto" + BoundaryMonitor.MonitoredVariableType.StaticPressure.ToString()
+                Name = "Auto" + BoundaryMonitor.MonitoredVariableType.Pressure.ToString()
             };
 
             return monitor;

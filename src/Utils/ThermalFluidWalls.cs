@@ -4,7 +4,6 @@ using System.Linq;
 
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Contracts.Data.Objects;
-using Melmedex.Artemis.Proxy.Fluent.Utils.Helpers;
 using Melmedex.Artemis.Simulation.Contracts.Data.Core.Numeric;
 using Melmedex.Artemis.Simulation.Contracts.Data.Core.Numeric.Values;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics;
@@ -72,9 +71,9 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                         PhysicsRegion = w.PhysicsRegion,
                         FluidCondition = w.ObjectId,
                         MonitorOperation = new BoundaryMonitor.MonitorType.Halt { ConvergenceTarget = new ValueAndUnit { Value = convergenceCriteria } },
-                        MonitorVariable = BoundaryMonitor.MonitoredVariableType.WallTemperature,
+                        MonitorVariable = BoundaryMonitor.MonitoredVariableType.Temperature,
                         SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary(),
-                        Name = "Auto" + BoundaryMonitor.MonitoredVariableType.WallTemperature.ToString()
+                        Name = "Auto" + BoundaryMonitor.MonitoredVariableType.Temperature.ToString()
                     };
 
             return monitor;

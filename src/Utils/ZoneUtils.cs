@@ -4,10 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Melmedex.Artemis.Common.Util;
 using Melmedex.Artemis.Contracts.Data.Objects;
-using Melmedex.Artemis.Data.Contracts.Queries;
 using Melmedex.Artemis.Data.Contracts.Views;
 using Melmedex.Artemis.Geometry.Data.Contracts.Views;
-using Melmedex.Artemis.Proxy.Fluent.Part;
 using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Enums;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects;
@@ -16,9 +14,9 @@ using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Coupling;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
-using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.PorositySource;
+using static Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.PorositySource;
+using static Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.Flow;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions.Thermal;
-using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Shared;
 using Melmedex.Study.Fluent.Service.Datamodel.Detail;
 using Melmedex.Study.Fluent.Service.Impl;
 using Melmedex.Study.Fluent.Service.Interface;
@@ -44,6 +42,9 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
             public string Type { get; }
             public List<uint> Locations { get; }
             public bool Is3D { get; }
+            public ArtemisObjectDto ObjectDto { get; set; }
+            public int Index { get; set; }
+            public int Id { get; set; }
         }
 
         private const int SplitBodyLimit = 20;
