@@ -51,7 +51,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Example
             Simulation.AddPhysicsRegion(FluidRegion);
             Simulation.AddPhysicsRegion(SolidRegion);
 
-            Add(FluidRegion, new MaterialAssignment { Location = Bodies(1), MaterialId = AirDefinition.ObjectId, State = MaterialState.Gaseous });
+            AirAssignment = Add(FluidRegion, new MaterialAssignment { Location = Bodies(1), MaterialId = AirDefinition.ObjectId, State = MaterialState.Gaseous });
             Inlet = Add(FluidRegion, new Flow
             {
                 Location = Faces(101),
@@ -83,7 +83,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Example
                 SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary()
             });
 
-            Add(SolidRegion, new MaterialAssignment { Location = Bodies(2), MaterialId = CopperDefinition.ObjectId, State = MaterialState.Solid });
+            CopperAssignment = Add(SolidRegion, new MaterialAssignment { Location = Bodies(2), MaterialId = CopperDefinition.ObjectId, State = MaterialState.Solid });
             Add(SolidRegion, new SolidThermalWall { Location = Faces(202), ThermalSpecification = new HeatTransferMethod.HeatFlowMethod { Magnitude = Q(6, "W") } });
             HeatSource = Add(SolidRegion, new SolidEnergySource { Location = Bodies(2), EnergySource = Q(1e5, "W/m^3") });
 
@@ -136,6 +136,8 @@ namespace Melmedex.Artemis.Proxy.Fluent.Example
             }
         };
 
+        public MaterialAssignment AirAssignment { get; }
+        public MaterialAssignment CopperAssignment { get; }
         public Flow Inlet { get; }
         public Flow Outlet { get; }
         public Wall Walls { get; }
