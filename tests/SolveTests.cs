@@ -95,10 +95,12 @@ namespace Melmedex.Artemis.Proxy.Fluent.Tests
         }
 
         [Fact]
-        public void Solve_PublishesEachIterationSavesCaseAndDataAndRegistersEveryZone()
+        public void Solve_ImprovesTheMeshPublishesEachIterationSavesCaseAndDataAndRegistersEveryZone()
         {
             Assert.Equal(new[] { 1, 2, 3, 4 }, _solve.Runtime.Progress.Select(p => p.Iteration));
             Assert.Contains("(iterations . 4)", _solve.Case);
+            Assert.Contains("(mesh-improved . #t)", _solve.Case);
+            Assert.Contains("(energy-robustness . #t)", _solve.Case);
 
             var record = ((FluentSolveDataInstanceManager)_solve.Host.Services.GetRequiredService<IFluentSolveDataInstanceManager>()).Records
                 .Single(r => r.OutputDirectory == Path.Combine(_solve.Host.Root, "solve"));

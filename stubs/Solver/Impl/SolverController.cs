@@ -176,8 +176,8 @@ namespace Melmedex.Study.Fluent.Service.Impl
         }
 
         // Per sliding interface: the solver's own interface surfaces "<name>-src" and "<name>-trg",
-        // a wall "<side>-non-overlapping" per side, and with coupled walls the walls
-        // "<name>-wall-1" and "<name>-wall-2".
+        // a wall "<side>-non-overlapping" per side; then, for the interfaces with coupled walls,
+        // the walls "<name>-wall-1" and "<name>-wall-2".
         private void MakeInterfaceZones(List<SolverZone> zones)
         {
             var nextId = zones.Count == 0 ? 1 : zones.Max(z => z.Id) + 1;
@@ -195,11 +195,12 @@ namespace Melmedex.Study.Fluent.Service.Impl
                 zones.Add(new SolverZone(nextId++, si.Name + "-trg", "interface"));
                 zones.Add(new SolverZone(nextId++, si.Side1 + "-non-overlapping", "wall"));
                 zones.Add(new SolverZone(nextId++, si.Side2 + "-non-overlapping", "wall"));
-                if (si.CoupledWalls)
-                {
-                    zones.Add(new SolverZone(nextId++, si.Name + "-wall-1", "wall"));
-                    zones.Add(new SolverZone(nextId++, si.Name + "-wall-2", "wall"));
-                }
+            }
+
+            foreach (var si in _interfaces.Where(i => i.CoupledWalls))
+            {
+                zones.Add(new SolverZone(nextId++, si.Name + "-wall-1", "wall"));
+                zones.Add(new SolverZone(nextId++, si.Name + "-wall-2", "wall"));
             }
         }
 
