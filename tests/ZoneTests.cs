@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Melmedex.Artemis.Proxy.Fluent.DtoMapping;
 using Melmedex.Artemis.Proxy.Fluent.Example;
 using Melmedex.Artemis.Proxy.Fluent.Utils;
 using Melmedex.Artemis.Simulation.Contracts.Data.Core.Position.Vectors;
+using Melmedex.Artemis.Simulation.Contracts.Data.Enums;
+using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Materials;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Coupling;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
 using Melmedex.Artemis.Simulation.Contracts.Data.Settings.Fluid;
@@ -60,6 +64,49 @@ namespace Melmedex.Artemis.Proxy.Fluent.Tests
             Assert.Same(model.CopperAssignment, threeD.Single(z => z.Name == "thermal-4").ObjectDto);
             Assert.All(threeD.Where(z => z.Type == "fluid"), z => Assert.Same(model.AirAssignment, z.ObjectDto));
             Assert.Equal(wallZones, mappings[(model.Walls.ToFluentName(), "wall")].Count);
+        }
+
+        [Theory]
+        [InlineData("one", "thermal-2:2,4", "copper")]
+        [InlineData("two", "thermal-2:2 thermal-4:4", "second")]
+        [InlineData("none", "thermal-2:2,4", "aluminum")]
+        public void SolidRegion_JoinsConnectedBodiesUnderOneAssignment_ElseZonePerBody(string assignments, string solidZones, string material)
+        {
+            var model = FourBodyModel();
+            model.HeatSource.Location = Bodies();
+            var names = new Dictionary<string, string> { ["copper"] = model.CopperAssignment.ToFluentName(), ["aluminum"] = "aluminum" };
+            if (assignments == "two")
+            {
+                model.CopperAssignment.Location = Bodies(2);
+                names["second"] = model.Add(model.SolidRegion, new MaterialAssignment { Location = Bodies(4), MaterialId = model.CopperDefinition.ObjectId, State = MaterialState.Solid }).ToFluentName();
+            }
+            else if (assignments == "none")
+            {
+                model.CopperAssignment.Location = Bodies();
+            }
+            var context = _host.Context(model, "zones");
+
+            var zones = ZoneUtils.BuildZonesAndMappings(context, out _);
+
+            Assert.Equal(solidZones, string.Join(" ", zones.Where(z => z.Is3D && z.Type == "solid").Select(z => $"{z.Name}:{string.Join(",", z.Locations)}")));
+            Assert.Equal(names[material], ThreeDZoneMapper.Map(zones, context).Last().SolidMaterialName);
+        }
+
+        [Fact]
+        public void SourceOnMoreBodiesThanTheSplitLimit_GetsOneZone()
+        {
+            var model = _host.NewModel();
+            var bodies = Enumerable.Range(10, 21).ToArray();
+            foreach (var body in bodies)
+            {
+                model.Geometry.AddBody(body);
+                model.FluidRegion.Location.BodyIds.Add(body);
+            }
+            var source = model.Add(model.FluidRegion, new FluidEnergySource { Location = Bodies(bodies), EnergySource = Q(10, "W/m^3") });
+
+            var zones = ZoneUtils.BuildZonesAndMappings(_host.Context(model, "zones"), out _);
+
+            Assert.Equal(bodies.Select(b => (uint)b), zones.Single(z => z.ObjectDto == source).Locations);
         }
 
         [Theory]
