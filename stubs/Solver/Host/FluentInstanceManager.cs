@@ -63,15 +63,11 @@ namespace Melmedex.Artemis.Common.FluentInstance.Instance
     {
         private readonly int _version;
         private int _created;
-        private int _live;
 
         public FluentInstanceManager(int version = 1)
         {
             _version = version;
         }
-
-        public int CreatedInstances => _created;
-        public int LiveInstances => _live;
 
         // The instance's directories are "<outputDirectory>/fluent-instance-<n>/output" and
         // ".../working", made here.
@@ -88,14 +84,12 @@ namespace Melmedex.Artemis.Common.FluentInstance.Instance
             var working = Directory.CreateDirectory(Path.Combine(root, "working")).FullName;
 
             var instance = new FluentInstance(_version, new SolverController(numberOfProcesses), output, working);
-            Interlocked.Increment(ref _live);
             return new BorrowedInstance<IFluentInstance>(instance, GiveBack);
         }
 
         private void GiveBack(IFluentInstance instance)
         {
             ((FluentInstance)instance).Solver.Close();
-            Interlocked.Decrement(ref _live);
         }
     }
 }

@@ -40,9 +40,6 @@ namespace Melmedex.Study.Fluent.Service.Impl
         public bool MeshImproved { get; private set; }
         public bool EnergyEquationRobustness { get; private set; }
         public int IterationsRun { get; private set; }
-        public bool Closed { get; private set; }
-        public IReadOnlyList<SolverZone> Zones => _zones;
-        public IReadOnlyList<SlidingInterface> SlidingInterfaces => _interfaces;
 
         public FluentGrpcConnection GetFluentGrpcConnection()
         {
@@ -52,7 +49,6 @@ namespace Melmedex.Study.Fluent.Service.Impl
         // The instance is given back: no more events go out.
         public void Close()
         {
-            Closed = true;
             _connection.Close();
         }
 
