@@ -76,8 +76,17 @@ namespace Melmedex.Artemis.Proxy.Fluent.Tests
                 Assert.Contains(expected, settings);
             }
 
+            AssertEachZoneNamesAMaterialOfTheSettings(settings, 2);
+        }
+
+        /// <summary>
+        /// The settings hold that many fluid or solid zones, and each names a material entity
+        /// that the settings hold.
+        /// </summary>
+        internal static void AssertEachZoneNamesAMaterialOfTheSettings(string settings, int zones)
+        {
             var materials = Regex.Matches(settings, "\\(solid-material-name \\. \"([^\"]+)\"\\)").Select(m => m.Groups[1].Value).ToList();
-            Assert.Equal(2, materials.Count);
+            Assert.Equal(zones, materials.Count);
             Assert.All(materials, m => Assert.Contains($"(entity \"{m}\" material", settings));
         }
 

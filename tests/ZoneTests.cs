@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Melmedex.Artemis.Proxy.Fluent.DtoMapping;
 using Melmedex.Artemis.Proxy.Fluent.Example;
 using Melmedex.Artemis.Proxy.Fluent.Utils;
@@ -132,9 +131,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Tests
             var settings = File.ReadAllText(_host.File("solve", "settings.set"));
             var sourceZone = settings.Substring(settings.IndexOf("(entity \"fluid-thermal-3\" fluid-zone", StringComparison.Ordinal));
             Assert.Contains(value, sourceZone.Substring(0, sourceZone.IndexOf("\n)", StringComparison.Ordinal)));
-            var materials = Regex.Matches(settings, "\\(solid-material-name \\. \"([^\"]+)\"\\)").Select(m => m.Groups[1].Value).ToList();
-            Assert.Equal(4, materials.Count);
-            Assert.All(materials, m => Assert.Contains($"(entity \"{m}\" material", settings));
+            SolveTests.AssertEachZoneNamesAMaterialOfTheSettings(settings, 4);
         }
     }
 }
