@@ -20,9 +20,15 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 
 // The host's part: configuration, services, the module's registration, one model, then the
-// module's jobs on it. The optional argument is the folder the runs write to.
+// module's jobs on it. The optional argument is the folder the runs write to: it must be new or
+// empty, as only the default folder is the example's own to clear.
 var root = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "fluent-example"));
-if (Directory.Exists(root))
+if (args.Length > 0 && Directory.Exists(root) && Directory.EnumerateFileSystemEntries(root).Any())
+{
+    Console.Error.WriteLine($"The output folder {root} is not empty; give a new or empty folder.");
+    Environment.Exit(1);
+}
+if (args.Length == 0 && Directory.Exists(root))
 {
     Directory.Delete(root, true);
 }

@@ -51,8 +51,8 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
                     ZoneUtils.FillZonePhysics( fluent3DZone, sourceDtos, zoneIndices.Min( ), zoneIndices.Max( ) );
                     AddSourceSetting( fluent3DZone, source );
                     yield return fluent3DZone;
-                    // A source zone skips the material step; a porosity source sets its own
-                    // material from the porous media, while other source kinds leave it unset.
+                    // A source zone skips the material step: it keeps the default solid material
+                    // that FillZonePhysics gave it, which a porosity source replaces with its media.
                     continue;
                 }
 
