@@ -9,10 +9,12 @@ using Melmedex.Artemis.Proxy.Fluent.Cromwell.Service.Interface;
 using Melmedex.Artemis.Proxy.Fluent.DtoMapping;
 using Melmedex.Artemis.Proxy.Fluent.Handlers.Operations;
 using Melmedex.Artemis.Proxy.Fluent.Operator;
+using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Materials;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Fluid.BoundaryConditions;
 using Melmedex.Artemis.Simulation.Contracts.Data.Settings;
 using Melmedex.Artemis.Simulation.Contracts.Data.Settings.Fluid;
+using Melmedex.Study.Fluent.Service.Datamodel;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Xunit;
@@ -40,6 +42,25 @@ namespace Melmedex.Artemis.Proxy.Fluent.Tests
             Assert.Equal(
                 new[] { typeof(IFluentInstanceManager), typeof(IFluentSolveDataInstanceManager) },
                 services.GetRequiredService<ConfigContainer>().Module.RequiredInstanceManagers);
+        }
+
+        [Fact]
+        public void RegisterAssembly_SkipsAnAbstractMapperAndRegistersTheConcreteOneBelowIt()
+        {
+            var mappers = new MapperRepo();
+
+            mappers.Register(typeof(ModuleTests).Assembly);
+
+            Assert.IsType<ConcreteWallMapper>(mappers.Get(typeof(Wall)));
+        }
+
+        public abstract class AbstractWallMapper : BaseMapper<Wall>
+        {
+        }
+
+        public class ConcreteWallMapper : AbstractWallMapper
+        {
+            public override EntityDto Map(Wall input, SolveContext context) => new EntityDto("wall");
         }
 
         [Theory]

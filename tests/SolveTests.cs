@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -170,6 +171,25 @@ namespace Melmedex.Artemis.Proxy.Fluent.Tests
             var first = ZoneUtils.ToFluentName(model.Interface);
             Assert.Equal(("0.0005", "50", model.InterfaceModel.ToFluentMaterialName()), SolveTests.WallValues(caseText, first + "-wall-1"));
             Assert.Equal(("0.001", "80", secondModel.ToFluentMaterialName()), SolveTests.WallValues(caseText, ZoneUtils.ToFluentName(second) + "-wall-2"));
+        }
+
+        [Fact]
+        public void Solve_UnderACommaDecimalCulture_WritesTheInterfaceModelWithADecimalPoint()
+        {
+            var model = _host.NewModel();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                _host.Solve(model, "solve");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            var caseText = File.ReadAllText(_host.File("solve", "project.cas.h5"));
+            Assert.Equal(("0.0005", "50", model.InterfaceModel.ToFluentMaterialName()), SolveTests.WallValues(caseText, ZoneUtils.ToFluentName(model.Interface) + "-wall-1"));
         }
 
         [Fact]

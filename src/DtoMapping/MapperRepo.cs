@@ -28,10 +28,10 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
 
       public void Register(Assembly assembly)
       {
-         // Every type deriving from BaseMapper, directly or further down, is picked up, including
-         // abstract ones, which Activator cannot create.
+         // Every concrete type deriving from BaseMapper, directly or further down, is picked up;
+         // abstract ones, which Activator cannot create, are skipped.
          IEnumerable<Type> implementors = assembly.GetTypes().Select(GetMapperType)
-            .Where(t => t != null).ToList();
+            .Where(t => t != null && !t.IsAbstract).ToList();
 
          foreach (Type candidateType in implementors)
          {

@@ -2,6 +2,7 @@ using Melmedex.Artemis.Proxy.Module.Contracts.Contexts;
 using Melmedex.Artemis.Simulation.Contracts.Data.Objects.Physics.Coupling;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -44,7 +45,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
 
         private static void Compress(string asciiCasFilePath, IEnumerable<string> content)
         {
-            using (var originalFileStream = File.OpenWrite(asciiCasFilePath))
+            using (var originalFileStream = File.Create(asciiCasFilePath))
             {
                 using (var compressionStream = new GZipStream(originalFileStream, CompressionMode.Compress, true))
                 {
@@ -85,11 +86,11 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                     // nonzero value in the file is left unchanged.
                     if (schemeLine.Contains("(d . 0)"))
                     {
-                        overwrittenLine = $"(d . {currentModelData.Thickness})";
+                        overwrittenLine = $"(d . {currentModelData.Thickness.ToString(CultureInfo.InvariantCulture)})";
                     }
                     else if (schemeLine.Contains("(q-dot (constant . 0)"))
                     {
-                        overwrittenLine = $"(q-dot (constant . {currentModelData.HeatGenerationRate}) (profile \"\" \"\"))";
+                        overwrittenLine = $"(q-dot (constant . {currentModelData.HeatGenerationRate.ToString(CultureInfo.InvariantCulture)}) (profile \"\" \"\"))";
                     }
                     else if (schemeLine.Trim().StartsWith("(material ."))
                     {

@@ -50,8 +50,7 @@ namespace Melmedex.Study.Fluent.Service.Datamodel.Detail
             return value.ToString("R", CultureInfo.InvariantCulture);
         }
 
-        // Numbers written by this library are invariant; a number written with the current
-        // culture (as string interpolation does) is accepted too.
+        // Numbers are read in the invariant culture only, as the solver reads them.
         public static double ParseNumber(string text)
         {
             switch (text)
@@ -64,8 +63,7 @@ namespace Melmedex.Study.Fluent.Service.Datamodel.Detail
                     return double.NegativeInfinity;
             }
 
-            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ||
-                double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value))
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
             {
                 return value;
             }
