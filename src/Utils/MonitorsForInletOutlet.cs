@@ -115,7 +115,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
     }
 
     /// <summary>
-    /// Inlets given by mass flow or normal speed watch total pressure plus one other variable;
+    /// Inlets given by mass flow or normal speed watch total pressure plus the specified quantity;
     /// pressure inlets get the same pair as pressure outlets.
     /// </summary>
     private static IEnumerable<BoundaryMonitor> MakeInletMonitors(Flow flow, Flow.FlowDirectionType.In inletSpec, double convergenceCriteria)
@@ -126,7 +126,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
       {
         case Flow.FlowSpecificationType.MassFlow _:
           retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.TotalPressure, convergenceCriteria));
-          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.Pressure, convergenceCriteria));
+          retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.MassFlowRate, convergenceCriteria));
           break;
         case Flow.FlowSpecificationType.NormalSpeed _:
           retMons.Add(MakeFlowMonitor(flow, BoundaryMonitor.MonitoredVariableType.TotalPressure, convergenceCriteria));
