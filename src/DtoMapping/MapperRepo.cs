@@ -47,7 +47,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
       {
          // Walks up the chain and checks each base, so indirect subclasses of BaseMapper are found
          // too.
-         for (Type objType = typeof(object), current = type; current != objType && current != null; current = current.BaseType)
+         for (Type current = type; current != typeof(object) && current != null; current = current.BaseType)
          {
             if (current.BaseType?.IsGenericType ?? false)
             {

@@ -23,33 +23,33 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
 
             var simulation = context.Simulation;
 
-            GravitySettings gravityCommands = simulation.GetSetting<GravitySettings>().Definition;
-            CompressibilitySettings compressal = simulation.GetSetting<CompressibilitySettings>().Definition;
-            ReferenceValueSettings rvalues = simulation.GetSetting<ReferenceValueSettings>().Definition;
+            GravitySettings gravitySettings = simulation.GetSetting<GravitySettings>().Definition;
+            CompressibilitySettings compressibilitySettings = simulation.GetSetting<CompressibilitySettings>().Definition;
+            ReferenceValueSettings referenceValueSettings = simulation.GetSetting<ReferenceValueSettings>().Definition;
 
             // These three values are always mapped, whether or not gravity is present.
-            physicsOptionsDto.IsCompressibleGas = compressal.IsCompressible;
-            physicsOptionsDto.OperatingPressure = compressal.OperatingPressure.ToSI();
-            physicsOptionsDto.ReferenceTemperature = rvalues.ReferenceTemperature.ToSI();
+            physicsOptionsDto.IsCompressibleGas = compressibilitySettings.IsCompressible;
+            physicsOptionsDto.OperatingPressure = compressibilitySettings.OperatingPressure.ToSI();
+            physicsOptionsDto.ReferenceTemperature = referenceValueSettings.ReferenceTemperature.ToSI();
 
             // Without gravity the result is returned early, so the gravity components, buoyancy
             // and operating temperature stay at their defaults.
-            if (gravityCommands.Gravity is null)
+            if (gravitySettings.Gravity is null)
             {
                 return physicsOptionsDto;
             }
 
             physicsOptionsDto.IncludeGravity = true;
-            physicsOptionsDto.XComponent = gravityCommands.Gravity.X.ToSI();
-            physicsOptionsDto.YComponent = gravityCommands.Gravity.Y.ToSI();
-            physicsOptionsDto.ZComponent = gravityCommands.Gravity.Z.ToSI();
+            physicsOptionsDto.XComponent = gravitySettings.Gravity.X.ToSI();
+            physicsOptionsDto.YComponent = gravitySettings.Gravity.Y.ToSI();
+            physicsOptionsDto.ZComponent = gravitySettings.Gravity.Z.ToSI();
 
             // Buoyancy is considered only when gravity is set; buoyancy settings without gravity
             // are never mapped.
-            if (gravityCommands.BuoyancySettings is not null)
+            if (gravitySettings.BuoyancySettings is not null)
             {
                 physicsOptionsDto.IncludeBuoyancy = true;
-                physicsOptionsDto.OperatingTemperature = gravityCommands.BuoyancySettings.OperatingTemperature.ToSI();
+                physicsOptionsDto.OperatingTemperature = gravitySettings.BuoyancySettings.OperatingTemperature.ToSI();
             }
 
             return physicsOptionsDto;

@@ -26,11 +26,10 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
         private static EntityDto MapImpl(SolidThermalWall heatTransfer, SolveContext context)
         {
             HeatTransferDto wdto = new HeatTransferDto(ZoneUtils.ToFluentName(heatTransfer));
-            HeatTransferMethod hm = heatTransfer.ThermalSpecification;
 
             // Only the fields of the matched method are set, and the others keep their defaults. A
             // method type not listed leaves WallHeatSpec unset but still returns a dto.
-            switch (hm)
+            switch (heatTransfer.ThermalSpecification)
             {
                 // The combined method fills the fields of both the radiation and the convection
                 // cases.

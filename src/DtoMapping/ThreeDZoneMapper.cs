@@ -24,7 +24,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
             var materialAssignDtos = zoneBuilders.Select( z => z.ObjectDto ).OfType<MaterialAssignment>( ).Distinct( );
 
             // Each material maps to the indices of every zone carrying it, 2D zones included.
-            var solidMaterialDefinitions = materialAssignDtos.ToDictionary( ma => ma, ma => zoneBuilders.Where( z => z.ObjectDto == ma ).Select( z => z.Index ).ToList( ) );
+            var materialToZoneIndices = materialAssignDtos.ToDictionary( ma => ma, ma => zoneBuilders.Where( z => z.ObjectDto == ma ).Select( z => z.Index ).ToList( ) );
 
             var sourceDtos = zoneBuilders.Select( z => z.ObjectDto ).OfType<FluidPhysicsBoundaryDto>( ).Where( b => b is PorositySource || b is MomentumSource
                                                                                                          || b is FluidEnergySource || b is SolidEnergySource ).Distinct( ).ToList( );
@@ -57,7 +57,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
                 }
 
                 // set material
-                if( zone.ObjectDto is MaterialAssignment ma && solidMaterialDefinitions.ContainsKey( ma ) )
+                if( zone.ObjectDto is MaterialAssignment ma && materialToZoneIndices.ContainsKey( ma ) )
                 {
                     fluent3DZone.SolidMaterialName = ma.ToFluentName( );
                 }
@@ -118,9 +118,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.DtoMapping
             fluidZone.SolidMaterialName = porosity.Media.ToFluentName( );
 
             // add porosity specification
-            var porositySpec = porosity.Specification;
-
-            switch( porositySpec )
+            switch( porosity.Specification )
             {
                 case DirectionalLoss dir:
                 {
