@@ -178,9 +178,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Operator
 
         private void ImproveMeshIfRequired(SolveContext context)
         {
-            const MeshQuality needsImprovement = MeshQuality.MeshNeedsImprovement;
-
-            if (!context.UseFluentMeshing() && context.ImproveMesh() && _solveApi.MeshQualityStatus() == needsImprovement)
+            if (!context.UseFluentMeshing() && context.ImproveMesh() && _solveApi.MeshQualityStatus() == MeshQuality.MeshNeedsImprovement)
             {
                 ExportCaseAndReread();
                 _solveApi.ImproveMeshQuality();
@@ -303,7 +301,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Operator
                 throw new InvalidOperationException("Solve aborted due to no materials present, or none converted to fluent dto format.");
             }
 
-            var air = new MaterialDto("aluminum")
+            var aluminum = new MaterialDto("aluminum")
             {
                 State = MaterialState.Solid,
                 ChemicalFormula = "al",
@@ -317,7 +315,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Operator
             var rp = new RpDto("rp")
             {
                 CurrentVersion = _currentVersion,
-                Materials = materials.Append(air).ToList(),
+                Materials = materials.Append(aluminum).ToList(),
                 GeomDomain = "mixture",
                 PrimaryMaterial = materials.First().Name,
                 IsThermal = context.IsThermal(),
@@ -388,8 +386,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Operator
             // converter can emit the interface zones.
             UpdateAssemblyMeshWithRegionInterfacesInfo(acmo, context);
 
-            var result = _acmo2Fluent.Convert(acmo, partMgr, zoneNamedSelections, fileMeshPath);
-            return result;
+            return _acmo2Fluent.Convert(acmo, partMgr, zoneNamedSelections, fileMeshPath);
         }
 
         private static void UpdateAssemblyMeshWithRegionInterfacesInfo(JIDL.Common.Interop.AnsStdObjects.IAssemblyMesh assemblyMesh, SolveContext context)
@@ -411,7 +408,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Operator
 
             foreach(var @interface in regionInterfaces)
             {
-                ExtractReferenceCollFromObjectAndAddItToAnRefCollColl2(@interface, namedReferenceCollColl, context);
+                AddRegionInterfaceToNamedReferenceCollColl(@interface, namedReferenceCollColl, context);
             }
         }
 
@@ -419,7 +416,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Operator
         /// Each interface gets three collections under the same name: side one, side two, and the
         /// union of both. A face present on both sides appears once in the combined set.
         /// </summary>
-        private static void ExtractReferenceCollFromObjectAndAddItToAnRefCollColl2(RegionInterface regionInterface, JIDL.Common.Interop.AnsStdObjects.IAnsNamedReferenceCollColl namedReferenceContainer, SolveContext context)
+        private static void AddRegionInterfaceToNamedReferenceCollColl(RegionInterface regionInterface, JIDL.Common.Interop.AnsStdObjects.IAnsNamedReferenceCollColl namedReferenceContainer, SolveContext context)
         {
             var regionInterfaceName = ZoneUtils.ToFluentName(regionInterface);
 

@@ -44,15 +44,15 @@ namespace Melmedex.Artemis.Proxy.Fluent.Rules
             }
 
             List<RuleResult> newRuleResults = new List<RuleResult>();
-            List<PhysicsConditionDto> singleton = data.SimulationView.PhysicsRegions.SelectMany(r => r.Value.PhysicsConditions.Select(o => ((IDtoObjectView<PhysicsConditionDto>)o.Value).BaseDefinition)).ToList();
+            List<PhysicsConditionDto> physicsConditions = data.SimulationView.PhysicsRegions.SelectMany(r => r.Value.PhysicsConditions.Select(o => o.Value.BaseDefinition)).ToList();
             // Only flow, symmetry, wall and solid thermal wall conditions take part; other fluid
             // boundaries may share faces freely.
-            foreach (FluidPhysicsBoundaryDto condition in singleton.OfType<FluidPhysicsBoundaryDto>().Where(b => b is Flow || b is Symmetry || b is Wall || b is SolidThermalWall))
+            foreach (FluidPhysicsBoundaryDto condition in physicsConditions.OfType<FluidPhysicsBoundaryDto>().Where(b => b is Flow || b is Symmetry || b is Wall || b is SolidThermalWall))
             {
                 AddToMap(condition, GetFaces(condition.Location), nameof(condition.Location));
             }
 
-            foreach (RegionInterface regionInterface in singleton.OfType<RegionInterface>())
+            foreach (RegionInterface regionInterface in physicsConditions.OfType<RegionInterface>())
             {
                 List<IFaceView> faces = GetFaces(regionInterface.Location).ToList();
                 List<IFaceView> faces2 = GetFaces(regionInterface.Location2).ToList();

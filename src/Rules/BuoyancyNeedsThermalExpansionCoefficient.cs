@@ -32,18 +32,18 @@ namespace Melmedex.Artemis.Proxy.Fluent.Rules
 
             var materialAssignments = data.SimulationView.PhysicsRegions.Values
                 .SelectMany(prv => prv.PhysicsConditions.Values)
-                .Select(v => ((IDtoObjectView<PhysicsConditionDto>)v).BaseDefinition)
+                .Select(v => v.BaseDefinition)
                 .OfType<MaterialAssignment>()
                 .Where(ma => ma.State != MaterialState.Solid)
                 .ToList();
 
             bool materialMissingThermalExpansionCoefficient = false;
-            foreach (var matAss in materialAssignments)
+            foreach (var materialAssignment in materialAssignments)
             {
-                var material = data.SimulationView.GetAuxiliaryDefintion<MaterialDefinition>(matAss.MaterialId).Definition;
+                var material = data.SimulationView.GetAuxiliaryDefintion<MaterialDefinition>(materialAssignment.MaterialId).Definition;
 
                 List<MaterialPropertySet> materialProperties;
-                switch (matAss.State)
+                switch (materialAssignment.State)
                 {
                     case MaterialState.Liquid:
                         materialProperties = material.LiquidProperties.ToList();
