@@ -22,8 +22,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
 
     public System.Collections.Generic.IEnumerable<BoundaryMonitor> MakeMonitors(SolveContext context)
     {
-      IEnumerable<BoundaryMonitor> monitorsForScenario = MakeBoundaryMonitorsForInterfaceFluxes(context);
-      return monitorsForScenario;
+      return MakeBoundaryMonitorsForInterfaceFluxes(context);
     }
 
     /// <summary>
@@ -32,23 +31,23 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
     /// </summary>
     private static BoundaryMonitor MakeInterfaceMonitorForFluxes(PhysicsConditionDto ri, double convergenceCriteria)
     {
-      BoundaryMonitor retItem = new BoundaryMonitor();
-      retItem.ObjectId = Guid.NewGuid();
-      retItem.PhysicsRegion = ri.PhysicsRegion;
-      retItem.FluidCondition = ri.ObjectId;
-      retItem.MonitorOperation = new BoundaryMonitor.MonitorType.Halt
+      BoundaryMonitor monitor = new BoundaryMonitor();
+      monitor.ObjectId = Guid.NewGuid();
+      monitor.PhysicsRegion = ri.PhysicsRegion;
+      monitor.FluidCondition = ri.ObjectId;
+      monitor.MonitorOperation = new BoundaryMonitor.MonitorType.Halt
       {
         ConvergenceTarget = new ValueAndUnit()
         {
           Value = convergenceCriteria
-        } as Expression
+        }
       };
-      retItem.MonitorVariable = BoundaryMonitor.MonitoredVariableType.HeatFlux;
-      retItem.SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary();
+      monitor.MonitorVariable = BoundaryMonitor.MonitoredVariableType.HeatFlux;
+      monitor.SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary();
       // Every interface monitor gets the same name, "AutoHeatFlux", so names do not tell
       // interfaces apart.
-      retItem.Name = "Auto" + BoundaryMonitor.MonitoredVariableType.HeatFlux.ToString();
-      return retItem;
+      monitor.Name = "Auto" + BoundaryMonitor.MonitoredVariableType.HeatFlux.ToString();
+      return monitor;
     }
   }
 }

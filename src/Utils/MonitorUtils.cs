@@ -137,7 +137,7 @@ public static class MonitorUtils
         var names = new List<string>();
         var bmTopName = FluentSchemeUtils.MakeFluentTopologyName(boundaryMonitor.FluidCondition);
 
-        void Ids(string key)
+        void AddNameAndId(string key)
         {
             var val = GetZoneId(key, zoneToSurfaceIds);
             names.Add(key);
@@ -150,7 +150,7 @@ public static class MonitorUtils
             // We can't know whether zone if the left or right side of the region interface
             var key = zoneToSurfaceIds.First(z =>
                 z.Key.StartsWith(fluentName) && z.Key.Contains("src")).Key;
-            Ids(key);
+            AddNameAndId(key);
         }
         else
         {
@@ -158,7 +158,7 @@ public static class MonitorUtils
             // ids are joined with spaces in matching order.
             foreach (var key in zoneToSurfaceIds.Keys.Where(z => z.Contains(bmTopName)))
             {
-                Ids(key);
+                AddNameAndId(key);
             }
         }
 

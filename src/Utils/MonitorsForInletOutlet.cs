@@ -20,36 +20,28 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
     /// </summary>
     public bool BoundaryMonitorsCreatable(SolveContext context)
     {
-      bool retValue = false;
-      if (context.GetPhysicsConditionDtos().Any(b => b is Flow))
-      {
-        retValue = true;
-      }
-      return retValue;
+      return context.GetPhysicsConditionDtos().Any(b => b is Flow);
     }
 
     public System.Collections.Generic.IEnumerable<BoundaryMonitor> MakeMonitors(SolveContext context)
     {
-      IEnumerable<BoundaryMonitor> monitorsForScenario = MakeBoundaryMonitorsForWFlowSpec(context);
-      return monitorsForScenario;
+      return MakeBoundaryMonitorsForFlowSpec(context);
     }
 
     /// <summary>
     /// Every Flow condition contributes its own monitors, all sharing the one engineering
     /// convergence criterion read here.
     /// </summary>
-    private static IEnumerable<BoundaryMonitor> MakeBoundaryMonitorsForWFlowSpec(SolveContext context)
+    private static IEnumerable<BoundaryMonitor> MakeBoundaryMonitorsForFlowSpec(SolveContext context)
     {
       double convCrit = context.GetEngineeringConvergenceCriteria();
       // The query is lazy, so conditions are read and monitors built, each with a fresh ObjectId,
       // only when the caller enumerates, and again on every enumeration.
-      IEnumerable<BoundaryMonitor> retMons =
-        context.GetPhysicsConditionDtos().Where(b => b is Flow)
+      return context.GetPhysicsConditionDtos().Where(b => b is Flow)
           .SelectMany
           (
            s => MakeFlowMonitors(s as Flow, convCrit)
             );
-      return retMons;
     }
 
     /// <summary>
@@ -58,23 +50,23 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
     /// </summary>
     private static BoundaryMonitor MakeFlowMonitor(Flow f, BoundaryMonitor.MonitoredVariableType variable, double convergenceCriteria)
     {
-      BoundaryMonitor retItem = new BoundaryMonitor();
-      retItem.ObjectId = Guid.NewGuid();
-      retItem.PhysicsRegion = f.PhysicsRegion;
-      retItem.FluidCondition = f.ObjectId;
-      retItem.MonitorOperation = new BoundaryMonitor.MonitorType.Halt
+      BoundaryMonitor monitor = new BoundaryMonitor();
+      monitor.ObjectId = Guid.NewGuid();
+      monitor.PhysicsRegion = f.PhysicsRegion;
+      monitor.FluidCondition = f.ObjectId;
+      monitor.MonitorOperation = new BoundaryMonitor.MonitorType.Halt
       {
         ConvergenceTarget = new ValueAndUnit()
         {
           Value = convergenceCriteria
-        } as Expression
+        }
       };
-      retItem.MonitorVariable = variable;
-      retItem.SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary();
+      monitor.MonitorVariable = variable;
+      monitor.SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary();
       // The name holds only the variable, so monitors for different flows with the same variable
       // share a name, e.g. two mass-flow outlets both give "AutoMassFlowRate".
-      retItem.Name = "Auto" + variable.ToString();
-      return retItem;
+      monitor.Name = "Auto" + variable.ToString();
+      return monitor;
     }
 
     private static IEnumerable<BoundaryMonitor> MakeFlowMonitors(Flow flow, double convergenceCriteria)

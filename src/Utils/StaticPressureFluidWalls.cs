@@ -41,7 +41,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
 
         private static BoundaryMonitor MakeWallBoundaryMonitorForStaticPressure(PhysicsConditionDto w, double convergenceCriteria)
         {
-            var monitor = new BoundaryMonitor
+            return new BoundaryMonitor
             {
                 ObjectId = Guid.NewGuid(),
                 PhysicsRegion = w.PhysicsRegion,
@@ -51,8 +51,6 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                 SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary(),
                 Name = "Auto" + BoundaryMonitor.MonitoredVariableType.Pressure.ToString()
             };
-
-            return monitor;
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
         {
             // A new id is generated each time this runs, so enumerating the result twice yields
             // monitors with different ids.
-            var monitor = new BoundaryMonitor
+            return new BoundaryMonitor
                     {
                         ObjectId = Guid.NewGuid(),
                         PhysicsRegion = w.PhysicsRegion,
@@ -75,8 +75,6 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                         SpecializeMonitorLocation = new BoundaryMonitor.SpecifyLocation.MonitorBoundary(),
                         Name = "Auto" + BoundaryMonitor.MonitoredVariableType.Temperature.ToString()
                     };
-
-            return monitor;
         }
     }
 }
