@@ -61,12 +61,12 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                     return UnitConversionUtil.ConvertTemperature(valueAndUnit, new SIUnit { Type = SIUnitType.AbsoluteTemperature }).Value;
                 }
 
-                var lengthExponent = siCompoundUnit.Units.SingleOrDefault(siUnit => siUnit.Type == SIUnitType.Length);
-                if (lengthExponent != null)
+                var lengthUnit = siCompoundUnit.Units.SingleOrDefault(siUnit => siUnit.Type == SIUnitType.Length);
+                if (lengthUnit != null)
                 {
                     // Length reduces the decimal exponent by three per power. For example,
                     // exponent 0 with length power 2 gives 10^-6.
-                    exponent -= 3.0 * lengthExponent.Power;
+                    exponent -= 3.0 * lengthUnit.Power;
                 }
 
                 var value = valueAndUnit.Value;

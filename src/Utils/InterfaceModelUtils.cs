@@ -74,7 +74,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
             {
                 // A line counts as a configured interface when it is a wall zone header whose base
                 // name is a key in the map.
-                var isInterfaceZour = IsWallZone(schemeLine) && interfaceNameToModelData.ContainsKey(GetBaseName(schemeLine));
+                var isInterfaceZone = IsWallZone(schemeLine) && interfaceNameToModelData.ContainsKey(GetBaseName(schemeLine));
 
                 var overwrittenLine = schemeLine;
 
@@ -98,7 +98,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                     }
                     // A wall header of another interface switches to that interface's data; any other
                     // zone header ends the overwriting.
-                    else if (isInterfaceZour)
+                    else if (isInterfaceZone)
                     {
                         currentModelData = interfaceNameToModelData[GetBaseName(schemeLine)];
                     }
@@ -107,7 +107,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                         shouldOverwrite = false;
                     }
                 }
-                else if (isInterfaceZour)
+                else if (isInterfaceZone)
                 {
                     shouldOverwrite = true;
 

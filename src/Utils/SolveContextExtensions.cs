@@ -416,7 +416,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
             // The cross product is not normalised. For x = (1, 0, 0) and y = (0, 1, 0) it gives
             // (0, 0, 1). For x = (2, 0, 0) and y = (0, 3, 0) it gives (0, 0, 6), and parallel axes
             // give the zero vector.
-            return (rawXAxis.ToVector3()).Cross(rawOtherAxis.ToVector3());
+            return rawXAxis.ToVector3().Cross(rawOtherAxis.ToVector3());
         }
 
         // For the global reference frame, the origin is simply the zero vector.

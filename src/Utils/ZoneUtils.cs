@@ -513,8 +513,7 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                             var locsToBeSeparated = new HashSet<uint>(intfZone.Locations);
                             foreach (var fluentZoneName in fluentZoneNames)
                             {
-                                var locations = GetSplittedRegionInterfaceZoneLocations(locsToBeSeparated, fluentZoneName, bodyIdToBodyView, volumeZoneNameToLocations);
-                                var splittedLocations = locations.ToList();
+                                var splittedLocations = GetSplittedRegionInterfaceZoneLocations(locsToBeSeparated, fluentZoneName, bodyIdToBodyView, volumeZoneNameToLocations).ToList();
                                 locsToBeSeparated.ExceptWith(splittedLocations);
                                 zoneMappingInfo.Add(new Tuple<string, IEnumerable<uint>>(fluentZoneName, splittedLocations));
                             }
@@ -551,11 +550,10 @@ namespace Melmedex.Artemis.Proxy.Fluent.Utils
                 throw new InvalidOperationException("More than 1 parent volume zones found for region interface zone - " + zoneName + ".");
             }
 
-            if (!vzNameToBodies.TryGetValue(parentVZName.First(), out var bodiesIdsOfParentVZoneArray))
+            if (!vzNameToBodies.TryGetValue(parentVZName.First(), out var bodiesIdsOfParentVZone))
             {
                 throw new KeyNotFoundException("Body locations could not be found for region interface's mesh volume zone - " + parentVZName.First());
             }
-            var bodiesIdsOfParentVZone = bodiesIdsOfParentVZoneArray;
 
             var faces = new HashSet<uint>();
             foreach (var bodyId in bodiesIdsOfParentVZone)
